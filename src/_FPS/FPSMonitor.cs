@@ -1,0 +1,57 @@
+using System.Diagnostics;
+
+namespace _FPS
+{
+    /// <summary>
+    /// FramePulse must be called once per frame. FPS stays 0 until the first full second has
+    /// passed.
+    /// </summary>
+    public class FPSMonitor
+    {
+        private System.Diagnostics.Stopwatch FPS_StopWatch;
+        private int PulseCount;
+        private double CurrrentFPS;
+
+        public FPSMonitor()
+        {
+            FPS_StopWatch = new System.Diagnostics.Stopwatch();
+            this.Reset();
+        }
+
+        public void Reset()
+        {
+            this.FPS_StopWatch.Reset();
+            this.FPS_StopWatch.Start();
+            this.PulseCount = 0;
+            this.CurrrentFPS = 0;
+        }
+
+        public void FramePulse()
+        {
+            // Read once so that the same elapsed time is used in the division below.
+            long ElapsedMiliseconds = this.FPS_StopWatch.ElapsedMilliseconds;
+            if (this.FPS_StopWatch.ElapsedMilliseconds >= 1000)
+            {
+                this.FPS_StopWatch.Reset();
+                this.FPS_StopWatch.Start();
+
+                // For example, 89 pulses over 1012 ms gives 87.9. The pulse that triggers this
+                // calculation is not counted.
+                this.CurrrentFPS = (this.PulseCount * 1000d) / ElapsedMiliseconds;
+                this.PulseCount = 0;
+            }
+            else
+            {
+                this.PulseCount++;
+            }
+        }//VOID FramePulse()
+
+        public double FPS
+        {
+            get { return this.CurrrentFPS; }
+        }
+
+
+}//END CLASS FPSMonitor
+
+}//END NAMESPACE _FPS
