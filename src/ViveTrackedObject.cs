@@ -28,11 +28,10 @@ public class ViveTrackedObject : MonoBehaviour
 
     void Update()
     {
-        // Scans from the last slot down and stops at the first slot whose index is set and which
-        // is not already the current object.
+        // Scans from the last slot down and stops at the first slot whose index is set.
         for (int iObject = ControllerManager.objects.GetLength(0) - 1; iObject >= 0; iObject--)
         {
-            if ((TrackedObjectArray[iObject].index != SteamVR_TrackedObject.EIndex.None) && (CurrentGunControlObject != TrackedObjectArray[iObject]))
+            if (TrackedObjectArray[iObject].index != SteamVR_TrackedObject.EIndex.None)
             {
                 CurrentGunControlObject = TrackedObjectArray[iObject];
                 break;

@@ -30,7 +30,7 @@ namespace _FPS
         {
             // Read once so that the same elapsed time is used in the division below.
             long ElapsedMiliseconds = this.FPS_StopWatch.ElapsedMilliseconds;
-            if (this.FPS_StopWatch.ElapsedMilliseconds >= 1000)
+            if (ElapsedMiliseconds >= 1000)
             {
                 this.FPS_StopWatch.Reset();
                 this.FPS_StopWatch.Start();
