@@ -149,7 +149,8 @@ public class TrackedObjectToGunController : MonoBehaviour
                     {
                         ControllerDisplayState = ControllerDisplayStates.ViveControllerAs1911_ControllerNotVisible;
                     }
-                    UpdateControllerDisplayState();
+                    // A model with no MeshRenderer yet is retried below, as for the first object.
+                    bControllerDisplayStateInitialized = UpdateControllerDisplayState();
                 }
 
                 break;

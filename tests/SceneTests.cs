@@ -116,6 +116,15 @@ public class SceneTests
         Mesh.transform.SetParent(LateModel.transform);
         GameScene.Frame("0 0 1 0 0 0 0");
         Assert.False(LateMeshRenderer.enabled);
+
+        // Also after switching to another tracked object, once a model has been set.
+        GameObject LateTracker = new GameObject("LateTracker");
+        GameScene.GunController.TrackerRenderModel = LateTracker;
+        GameScene.Frame("2 0 1 0 0 0 0");
+        MeshRenderer LateTrackerMeshRenderer = new GameObject("LateTrackerMesh").AddComponent<MeshRenderer>();
+        LateTrackerMeshRenderer.transform.SetParent(LateTracker.transform);
+        GameScene.Frame("2 0 1 0 0 0 0");
+        Assert.False(LateTrackerMeshRenderer.enabled);
     }
 
     [Fact]
