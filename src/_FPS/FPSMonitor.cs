@@ -10,7 +10,7 @@ namespace _FPS
     {
         private System.Diagnostics.Stopwatch FPS_StopWatch;
         private int PulseCount;
-        private double CurrrentFPS;
+        private double CurrentFPS;
 
         public FPSMonitor()
         {
@@ -23,7 +23,7 @@ namespace _FPS
             this.FPS_StopWatch.Reset();
             this.FPS_StopWatch.Start();
             this.PulseCount = 0;
-            this.CurrrentFPS = 0;
+            this.CurrentFPS = 0;
         }
 
         public void FramePulse()
@@ -37,7 +37,7 @@ namespace _FPS
 
                 // For example, 89 pulses over 1012 ms gives 87.9. The pulse that triggers this
                 // calculation is not counted.
-                this.CurrrentFPS = (this.PulseCount * 1000d) / ElapsedMiliseconds;
+                this.CurrentFPS = (this.PulseCount * 1000d) / ElapsedMiliseconds;
                 this.PulseCount = 0;
             }
             else
@@ -48,7 +48,7 @@ namespace _FPS
 
         public double FPS
         {
-            get { return this.CurrrentFPS; }
+            get { return this.CurrentFPS; }
         }
 
 
