@@ -29,15 +29,15 @@ namespace _FPS
         public void FramePulse()
         {
             // Read once so that the same elapsed time is used in the division below.
-            long ElapsedMiliseconds = this.FPS_StopWatch.ElapsedMilliseconds;
-            if (ElapsedMiliseconds >= 1000)
+            long ElapsedMilliseconds = this.FPS_StopWatch.ElapsedMilliseconds;
+            if (ElapsedMilliseconds >= 1000)
             {
                 this.FPS_StopWatch.Reset();
                 this.FPS_StopWatch.Start();
 
                 // For example, 89 pulses over 1012 ms gives 87.9. The pulse that triggers this
                 // calculation is not counted.
-                this.CurrentFPS = (this.PulseCount * 1000d) / ElapsedMiliseconds;
+                this.CurrentFPS = (this.PulseCount * 1000d) / ElapsedMilliseconds;
                 this.PulseCount = 0;
             }
             else
