@@ -8,13 +8,13 @@ namespace _FPS
     /// </summary>
     public class FPSMonitor
     {
-        private System.Diagnostics.Stopwatch FPS_StopWatch;
+        private Stopwatch FPS_StopWatch;
         private int PulseCount;
         private double CurrentFPS;
 
         public FPSMonitor()
         {
-            FPS_StopWatch = new System.Diagnostics.Stopwatch();
+            FPS_StopWatch = new Stopwatch();
             this.Reset();
         }
 
