@@ -149,8 +149,8 @@ public class TrackedObjectToGunController : MonoBehaviour
                     {
                         ControllerDisplayState = ControllerDisplayStates.ViveControllerAs1911_ControllerNotVisible;
                     }
-                    // A model with no MeshRenderer yet is retried below, as for the first object.
-                    bControllerDisplayStateInitialized = UpdateControllerDisplayState();
+                    // Shown or hidden below, and retried there until the model has a MeshRenderer.
+                    bControllerDisplayStateInitialized = false;
                 }
 
                 break;
